@@ -31,9 +31,9 @@ namespace EnvarReplace
                 sIn = new System.IO.StreamReader(fn);
                 cont = sIn.ReadToEnd();
                 sIn.Close();
-                // Only placeholders of the form ${Name}$ are replaced, where Name is letters,
-                // digits or underscores. For example, ${TEMP}$ becomes the value of TEMP.
-                cont = System.Text.RegularExpressions.Regex.Replace(cont, "\\$\\{(?<variableName>\\w+)\\}\\$", ReplaceEnvironmentVariable, RegexOptions.IgnoreCase | RegexOptions.ExplicitCapture);
+                // Only placeholders of the form $Name$ are replaced, where Name is letters,
+                // digits or underscores. For example, $TEMP$ becomes the value of TEMP.
+                cont = System.Text.RegularExpressions.Regex.Replace(cont, "\\$(?<variableName>\\w+)\\$", ReplaceEnvironmentVariable, RegexOptions.IgnoreCase | RegexOptions.ExplicitCapture);
                 System.IO.File.Delete(fn);
                 sOut = new StreamWriter(fn);
                 sOut.Write(cont);

@@ -37,5 +37,15 @@ namespace EnvarReplace.Tests
 			Assert.Contains("Could not find file '" + fn + "'", Run(fn));
 			Assert.False(File.Exists(fn));
 		}
+
+		[Fact]
+		public void ReplacesVariablesInPlace()
+		{
+			String fn = Path.GetTempFileName();
+			File.WriteAllText(fn, "a $X$ b $Y$ c [$ENVAR_UNSET$] $ 5\nd $X$\n");
+			Run(fn, ("X", "1"), ("Y", "2"), ("ENVAR_UNSET", null));
+			Assert.Equal("a 1 b 2 c [] $ 5\nd 1\n", File.ReadAllText(fn));
+			File.Delete(fn);
+		}
 	}
 }
